@@ -1,0 +1,19 @@
+using GALREVAN.ProductTraceability.Business.Models;
+
+namespace GALREVAN.ProductTraceability.Business
+{
+    public interface IPackagingLotService
+    {
+        Task<PackagingLotListResponseModel> GetAllAsync(Guid applicationId, PackagingLotQueryModel query);
+
+        Task<PackagingLotListResponseModel> GetAllAppAsync(List<Guid> applicationIds, PackagingLotQueryModel query);
+
+        Task<PackagingLotResponseModel> GetAsync(Guid applicationId, Guid id);
+
+        Task<PackagingLotResponseModel> SaveAsync(Guid applicationId, PackagingLotModel model, Guid userId);
+
+        Task<PackagingLotResponseModel> DeleteAsync(Guid applicationId, Guid id);
+
+        Task<bool> CheckCodeIsAvailableAsync(Guid applicationId, string code);
+    }
+}
