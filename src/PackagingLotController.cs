@@ -118,8 +118,7 @@ namespace GALREVAN.ProductTraceability.APIs.Controllers
             return await ExecuteFunction(async (user, applicationId) =>
             {
                 var currentApplicationId = applicationId ?? user.ApplicationId;
-                // GetAsync is not awaited here, so isExist holds the Task, not the lot.
-                var isExist = _packagingLotService.GetAsync(currentApplicationId, id);
+                var isExist = await _packagingLotService.GetAsync(currentApplicationId, id);
                 if (isExist is null)
                 {
                     throw new ArgumentException("NotFound");
@@ -142,7 +141,7 @@ namespace GALREVAN.ProductTraceability.APIs.Controllers
             return await ExecuteFunction(async (user, applicationId) =>
             {
                 var currentApplicationId = applicationId ?? user.ApplicationId;
-                var isExist = _packagingLotService.GetAsync(currentApplicationId, id);
+                var isExist = await _packagingLotService.GetAsync(currentApplicationId, id);
                 if (isExist is null)
                 {
                     throw new ArgumentException("NotFound");

@@ -12,4 +12,19 @@ namespace GALREVAN.ProductTraceability.Business
 
         Task<bool> CheckCodeIsAvailableAsync(Guid applicationId, string code);
     }
+
+    public class DeliveryOrderService : RecordService<DeliveryOrderModel, DeliveryOrderResponseModel>, IDeliveryOrderService
+    {
+        public DeliveryOrderService(ProductTraceabilityDbContext dbContext) : base(dbContext)
+        {
+        }
+
+        public Task<DeliveryOrderListResponseModel> GetAllAsync(Guid applicationId, DeliveryOrderQueryModel query)
+        {
+            var text = query.FullTextSearch;
+            var lotId = query.PackagingLotId;
+            return GetPageAsync<DeliveryOrderListResponseModel>(new List<Guid> { applicationId }, query,
+                x => (string.IsNullOrEmpty(text) || x.Code.Contains(text)) && (lotId == null || x.PackagingLotId == lotId));
+        }
+    }
 }

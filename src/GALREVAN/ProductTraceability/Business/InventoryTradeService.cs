@@ -12,4 +12,19 @@ namespace GALREVAN.ProductTraceability.Business
 
         Task<bool> CheckCodeIsAvailableAsync(Guid applicationId, string code);
     }
+
+    public class InventoryTradeService : RecordService<InventoryTradeModel, InventoryTradeResponseModel>, IInventoryTradeService
+    {
+        public InventoryTradeService(ProductTraceabilityDbContext dbContext) : base(dbContext)
+        {
+        }
+
+        public Task<InventoryTradeListResponseModel> GetAllAsync(Guid applicationId, InventoryTradeQueryModel query)
+        {
+            var text = query.FullTextSearch;
+            var lotId = query.PackagingLotId;
+            return GetPageAsync<InventoryTradeListResponseModel>(new List<Guid> { applicationId }, query,
+                x => (string.IsNullOrEmpty(text) || x.Code.Contains(text)) && (lotId == null || x.PackagingLotId == lotId));
+        }
+    }
 }

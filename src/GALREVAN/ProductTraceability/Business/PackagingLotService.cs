@@ -16,4 +16,23 @@ namespace GALREVAN.ProductTraceability.Business
 
         Task<bool> CheckCodeIsAvailableAsync(Guid applicationId, string code);
     }
+
+    public class PackagingLotService : RecordService<PackagingLotModel, PackagingLotResponseModel>, IPackagingLotService
+    {
+        public PackagingLotService(ProductTraceabilityDbContext dbContext) : base(dbContext)
+        {
+        }
+
+        public Task<PackagingLotListResponseModel> GetAllAsync(Guid applicationId, PackagingLotQueryModel query)
+        {
+            return GetAllAppAsync(new List<Guid> { applicationId }, query);
+        }
+
+        public Task<PackagingLotListResponseModel> GetAllAppAsync(List<Guid> applicationIds, PackagingLotQueryModel query)
+        {
+            var text = query.FullTextSearch;
+            return GetPageAsync<PackagingLotListResponseModel>(applicationIds, query,
+                x => string.IsNullOrEmpty(text) || x.Code.Contains(text) || x.Name.Contains(text));
+        }
+    }
 }

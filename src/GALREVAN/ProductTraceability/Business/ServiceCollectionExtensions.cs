@@ -1,3 +1,4 @@
+using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 
@@ -7,7 +8,14 @@ namespace GALREVAN.ProductTraceability.Business
     {
         public static IServiceCollection RegisterProductTraceabilityServiceComponents(this IServiceCollection services, IConfiguration configuration)
         {
+            services.AddDbContext<ProductTraceabilityDbContext>(options => options.UseSqlite(configuration.GetConnectionString("ProductTraceability")));
+            services.AddHostedService<DatabaseInitializer>();
             services.AddScoped<IGTINCodeService, GTINCodeService>();
+            services.AddScoped<IPackagingLotService, PackagingLotService>();
+            services.AddScoped<IExecutionWorkService, ExecutionWorkService>();
+            services.AddScoped<IInventoryTradeService, InventoryTradeService>();
+            services.AddScoped<IDeliveryOrderService, DeliveryOrderService>();
+            services.AddScoped<IShippingRouteService, ShippingRouteService>();
             return services;
         }
     }

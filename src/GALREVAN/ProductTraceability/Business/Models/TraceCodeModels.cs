@@ -1,5 +1,27 @@
 namespace GALREVAN.ProductTraceability.Business.Models
 {
+    /// <summary>
+    /// A stored trace code, printed on a label as a QR code, and the record it is related to.
+    /// </summary>
+    public class TraceCodeEntity
+    {
+        public Guid Id { get; set; }
+
+        public string Code { get; set; }
+
+        public string TraceabilityLabelCode { get; set; }
+
+        public Guid ApplicationId { get; set; }
+
+        public Guid? ObjectId { get; set; }
+
+        public string ObjectType { get; set; }
+
+        public Guid CreatedByUserId { get; set; }
+
+        public DateTime CreatedOnDate { get; set; }
+    }
+
     public class TraceCodeQRGenerationRequestModel
     {
         public string TraceabilityLabelCode { get; set; }
