@@ -16,6 +16,8 @@ namespace GALREVAN.ProductTraceability.Business
             services.AddScoped<IInventoryTradeService, InventoryTradeService>();
             services.AddScoped<IDeliveryOrderService, DeliveryOrderService>();
             services.AddScoped<IShippingRouteService, ShippingRouteService>();
+            services.AddScoped<IProductTraceabilityService, ProductTraceabilityService>();
+            services.AddScoped<IQRExtendService, QRExtendService>();
             return services;
         }
     }
