@@ -18,6 +18,7 @@ namespace GALREVAN.ProductTraceability.Business
             services.AddScoped<IShippingRouteService, ShippingRouteService>();
             services.AddScoped<IProductTraceabilityService, ProductTraceabilityService>();
             services.AddScoped<IQRExtendService, QRExtendService>();
+            services.AddScoped<CraftVillage.ICraftVillageImportExportService, CraftVillage.CraftVillageImportExportService>();
             return services;
         }
     }
