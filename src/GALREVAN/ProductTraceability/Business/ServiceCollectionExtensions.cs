@@ -19,6 +19,9 @@ namespace GALREVAN.ProductTraceability.Business
             services.AddScoped<IProductTraceabilityService, ProductTraceabilityService>();
             services.AddScoped<IQRExtendService, QRExtendService>();
             services.AddScoped<CraftVillage.ICraftVillageImportExportService, CraftVillage.CraftVillageImportExportService>();
+            services.AddScoped<MemberCooperativeImportExportExcel.IMemberCooperativeImportExportExcelService, MemberCooperativeImportExportExcel.MemberCooperativeImportExportExcelService>();
+            services.Configure<ApproveRegistration.EmailSettings>(configuration.GetSection("Email"));
+            services.AddScoped<ApproveRegistration.IApproveRegistrationService, ApproveRegistration.ApproveRegistrationService>();
             return services;
         }
     }
