@@ -40,6 +40,7 @@ namespace GALREVAN.ProductTraceability.APIs.Tests
         public void Dispose()
         {
             Factory.Dispose();
+            Directory.Delete(Folder, true);
         }
     }
 
