@@ -39,12 +39,9 @@ namespace GALREVAN.Framework.Hangfire.Apis
 {
     public abstract class JobBaseController : ApiControllerBase
     {
-        protected readonly IHostEnvironment _environment;
-
         protected JobBaseController(IHostEnvironment environment, IHttpRequestHelper httpRequestHelper, ILogger logger)
             : base(httpRequestHelper, logger)
         {
-            _environment = environment;
         }
     }
 }
