@@ -79,14 +79,13 @@ namespace GALREVAN.ProductTraceability.APIs.Controllers
             // of this action, which is never read here.
             var response = await ExecuteFunction(async (user, appId) =>
             {
-                var fileName = "Thong_tin_thanh-vien";
+                var fileName = "Thong_tin_thanh-vien.xlsx";
              
                 var file = await _memberCooperativeImportExport.ExportExcelList(appId ?? user.ApplicationId, queryString);
                 // Browsers hide Content-Disposition from cross-origin scripts unless it is
                 // exposed, and the client needs it to read the download file name.
                 Response.Headers.Add("Access-Control-Expose-Headers", "Content-Disposition");
-                // The name carries no ".xlsx" extension, and the content type marks the bytes as
-                // an Excel workbook.
+                // The content type marks the bytes as an Excel workbook.
                 return File(file.ToArray(), "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet", fileName);
             });
 
