@@ -27,7 +27,7 @@ namespace GALREVAN.ProductTraceability.APIs.Controllers
         }
 
         [HttpGet("")]
-        [ProducesResponseType(typeof(ResponseObject<PackagingLotListResponseModel>), 200)]
+        [ProducesResponseType(typeof(ResponseObject<PackagingLotListResponseModel>), StatusCodes.Status200OK)]
         public async Task<IActionResult> GetAll([FromQuery] int size = 20, [FromQuery] string bookmark = "", [FromQuery] string filter = "{ }")
         {
             // ExecuteFunction supplies the caller and an optional application id; the lambda's
@@ -69,7 +69,7 @@ namespace GALREVAN.ProductTraceability.APIs.Controllers
         /// Reads one lot by its Guid within the resolved application.
         /// </summary>
         [HttpGet("{id}")]
-        [ProducesResponseType(typeof(ResponseObject<PackagingLotResponseModel>), 200)]
+        [ProducesResponseType(typeof(ResponseObject<PackagingLotResponseModel>), StatusCodes.Status200OK)]
         public async Task<IActionResult> Get(Guid id)
         {
             return await ExecuteFunction(async (user, applicationId) =>
@@ -85,7 +85,7 @@ namespace GALREVAN.ProductTraceability.APIs.Controllers
         /// decides which.
         /// </summary>
         [HttpPost]
-        [ProducesResponseType(typeof(ResponseObject<PackagingLotResponseModel>), 200)]
+        [ProducesResponseType(typeof(ResponseObject<PackagingLotResponseModel>), StatusCodes.Status200OK)]
         public async Task<IActionResult> Create([FromBody] PackagingLotModel model)
         {
             return await ExecuteFunction(async (user, applicationId) =>
@@ -100,7 +100,7 @@ namespace GALREVAN.ProductTraceability.APIs.Controllers
         /// Reports whether a code can be used for a new lot in the resolved application.
         /// </summary>
         [HttpGet("{code}/is-available")]
-        [ProducesResponseType(typeof(ResponseObject<bool>), 200)]
+        [ProducesResponseType(typeof(ResponseObject<bool>), StatusCodes.Status200OK)]
         public async Task<IActionResult> CheckCodeIsAvailable(string code)
         {
             return await ExecuteFunction(async (user, applicationId) =>
@@ -112,7 +112,7 @@ namespace GALREVAN.ProductTraceability.APIs.Controllers
         }
 
         [HttpPut("{id}")]
-        [ProducesResponseType(typeof(ResponseObject<PackagingLotResponseModel>), 200)]
+        [ProducesResponseType(typeof(ResponseObject<PackagingLotResponseModel>), StatusCodes.Status200OK)]
         public async Task<IActionResult> UpdateAsync(Guid id, [FromBody] PackagingLotModel model)
         {
             return await ExecuteFunction(async (user, applicationId) =>
@@ -135,7 +135,7 @@ namespace GALREVAN.ProductTraceability.APIs.Controllers
         /// Deletes a lot by id within the resolved application and returns the service's result.
         /// </summary>
         [HttpDelete("{id}")]
-        [ProducesResponseType(typeof(ResponseObject<PackagingLotResponseModel>), 200)]
+        [ProducesResponseType(typeof(ResponseObject<PackagingLotResponseModel>), StatusCodes.Status200OK)]
         public async Task<IActionResult> DeleteAsync(Guid id)
         {
             return await ExecuteFunction(async (user, applicationId) =>

@@ -30,7 +30,7 @@ namespace GALREVAN.ProductTraceability.APIs.Controllers
         /// Looks up trace details by trace code within the resolved application.
         /// </summary>
         [HttpGet("trace/{traceCode}")]
-        [ProducesResponseType(typeof(ResponseObject<ProductTraceabilityResponseModel>), 200)]
+        [ProducesResponseType(typeof(ResponseObject<ProductTraceabilityResponseModel>), StatusCodes.Status200OK)]
         public async Task<IActionResult> TraceInfo(string traceCode)
         {
             return await ExecuteFunction(async (user, applicationId) =>
@@ -46,7 +46,7 @@ namespace GALREVAN.ProductTraceability.APIs.Controllers
         /// receives only the code.
         /// </summary>
         [HttpGet("trace-byqrcode/{traceCode}")]
-        [ProducesResponseType(typeof(ResponseObject<ProductTraceabilityResponseModel>), 200)]
+        [ProducesResponseType(typeof(ResponseObject<ProductTraceabilityResponseModel>), StatusCodes.Status200OK)]
         public async Task<IActionResult> TraceInfoByCode(string traceCode)
         {
             return await ExecuteFunction(async (user, applicationId) =>
@@ -61,7 +61,7 @@ namespace GALREVAN.ProductTraceability.APIs.Controllers
         /// Looks up trace details by production code within the resolved application.
         /// </summary>
         [HttpGet("production/{code}")]
-        [ProducesResponseType(typeof(ResponseObject<ProductTraceabilityResponseModel>), 200)]
+        [ProducesResponseType(typeof(ResponseObject<ProductTraceabilityResponseModel>), StatusCodes.Status200OK)]
         public async Task<IActionResult> TraceInfoByProductionCode(string code)
         {
             return await ExecuteFunction(async (user, applicationId) =>

@@ -29,7 +29,7 @@ namespace GALREVAN.ProductTraceability.APIs.Controllers
         /// service.
         /// </summary>
         [HttpPut("relations")]
-        [ProducesResponseType(typeof(ResponseObject<RelationQRCodeModel>), 200)]
+        [ProducesResponseType(typeof(ResponseObject<RelationQRCodeModel>), StatusCodes.Status200OK)]
         public async Task<IActionResult> RelateObjectToQRCode([FromBody] RelationQRCodeModel model)
         {
             return await ExecuteFunction(async (user, applicationId) =>
@@ -45,7 +45,7 @@ namespace GALREVAN.ProductTraceability.APIs.Controllers
         /// number of codes the export will cover.
         /// </summary>
         [HttpPost("export-pdf")]
-        [ProducesResponseType(typeof(ResponseObject<FileResult>), 200)]
+        [ProducesResponseType(typeof(ResponseObject<FileResult>), StatusCodes.Status200OK)]
         public async Task<IActionResult> CreateMultipleQRByCodes([FromBody] ExportQRCodeModel model)
         {
             return await ExecuteFunction(async (actor, applicationId) => 
@@ -64,7 +64,7 @@ namespace GALREVAN.ProductTraceability.APIs.Controllers
         }
 
         [HttpPost("count")]
-        [ProducesResponseType(typeof(ResponseObject<int>), 200)]
+        [ProducesResponseType(typeof(ResponseObject<int>), StatusCodes.Status200OK)]
         public async Task<IActionResult> GetCountQRCodes([FromBody] ExportQRCodeModel model)
         {
             return await ExecuteFunction(async (actor, applicationId) =>

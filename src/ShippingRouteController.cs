@@ -32,7 +32,7 @@ namespace GALREVAN.ProductTraceability.APIs.Controllers
         /// empty bookmark giving the first page.
         /// </summary>
         [HttpGet("")]
-        [ProducesResponseType(typeof(ResponseObject<ShippingRouteDatasResponseModel>), 200)]
+        [ProducesResponseType(typeof(ResponseObject<ShippingRouteDatasResponseModel>), StatusCodes.Status200OK)]
         public async Task<IActionResult> GetAll([FromQuery] int size = 20, [FromQuery] string bookmark = "", [FromQuery] string filter = "{ }")
         {
             return await ExecuteFunction(async (user, applicationId) =>
@@ -55,7 +55,7 @@ namespace GALREVAN.ProductTraceability.APIs.Controllers
         /// Reads one route by its Guid within the resolved application.
         /// </summary>
         [HttpGet("{id}")]
-        [ProducesResponseType(typeof(ResponseObject<ShippingRouteResponseModel>), 200)]
+        [ProducesResponseType(typeof(ResponseObject<ShippingRouteResponseModel>), StatusCodes.Status200OK)]
         public async Task<IActionResult> Get(Guid id)
         {
             return await ExecuteFunction(async (user, applicationId) =>
@@ -70,7 +70,7 @@ namespace GALREVAN.ProductTraceability.APIs.Controllers
         /// Creates a route through SaveAsync, recording the caller's user id.
         /// </summary>
         [HttpPost]
-        [ProducesResponseType(typeof(ResponseObject<ShippingRouteResponseModel>), 200)]
+        [ProducesResponseType(typeof(ResponseObject<ShippingRouteResponseModel>), StatusCodes.Status200OK)]
         public async Task<IActionResult> Create([FromBody] ShippingRouteModel model)
         {
             return await ExecuteFunction(async (user, applicationId) =>
@@ -85,7 +85,7 @@ namespace GALREVAN.ProductTraceability.APIs.Controllers
         /// Reports whether a code can still be taken by a new route in the resolved application.
         /// </summary>
         [HttpGet("{code}/is-available")]
-        [ProducesResponseType(typeof(ResponseObject<bool>), 200)]
+        [ProducesResponseType(typeof(ResponseObject<bool>), StatusCodes.Status200OK)]
         public async Task<IActionResult> CheckCodeIsAvailable(string code)
         {
             return await ExecuteFunction(async (user, applicationId) =>
