@@ -33,9 +33,6 @@ namespace GALREVAN.ProductTraceability.APIs.Controllers
             // returned value in the response.
             var result = await ExecuteFunction(async (user, applicationId) =>
             {
-                // currentAppId is computed here but never passed on; ApproveAsync receives only
-                // the model and the user.
-                var currentAppId = applicationId ?? user.ApplicationId;
                 var res = await _approveRegistrationService.ApproveAsync(model, user);
 
                 return res;
@@ -54,8 +51,6 @@ namespace GALREVAN.ProductTraceability.APIs.Controllers
         {
             var result = await ExecuteFunction(async (user, applicationId) =>
             {
-                // As in approve, the resolved application id goes unused here.
-                var currentAppId = applicationId ?? user.ApplicationId;
                 var res = await _approveRegistrationService.SendEmailDecine(model, user);
 
                 return res;

@@ -89,8 +89,6 @@ namespace GALREVAN.ProductTraceability.APIs.Controllers
             // Returns the validation result as data, without producing a file.
             var response = await ExecuteFunction(async (user, applicationId) =>
             {
-                // filename is built but never used in this action.
-                var filename = "KiemTra_" + model.File.FileName;
                 var result = await _craftVillageImportExportService.GetResultValidate(applicationId ?? user.ApplicationId, model.File, type: model.Type);
                 if (result != null)
                 {

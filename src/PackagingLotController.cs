@@ -55,9 +55,7 @@ namespace GALREVAN.ProductTraceability.APIs.Controllers
                     }).Where(guid => guid.HasValue).Select(guid => guid!.Value)
                     .ToList();
 
-                    var crews = await _packagingLotService.GetAllAppAsync(listIds, query);
-
-                    return crews;
+                    return await _packagingLotService.GetAllAppAsync(listIds, query);
                 }
                 var result = await _packagingLotService.GetAllAsync(currentApplicationId, query);
 

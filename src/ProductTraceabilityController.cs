@@ -51,7 +51,6 @@ namespace GALREVAN.ProductTraceability.APIs.Controllers
         {
             return await ExecuteFunction(async (user, applicationId) =>
             {
-                var currentApplicationId = applicationId ?? user.ApplicationId;
                 var result = await _productTraceabilityService.TraceInfoByCodeAsync(traceCode);
                 return result;
             });
@@ -82,8 +81,7 @@ namespace GALREVAN.ProductTraceability.APIs.Controllers
             return await ExecuteFunction(async (user, applicationId) =>
             {
                 var currentApplicationId = applicationId ?? user.ApplicationId;
-                var dataStream = await _productTraceabilityService.GenerateTraceCodeAsync(currentApplicationId, model, user.UserId);
-                var result = dataStream;
+                var result = await _productTraceabilityService.GenerateTraceCodeAsync(currentApplicationId, model, user.UserId);
 
                 // The download is named after the label code, e.g. "LBL01" gives "LBL01.pdf".
                 var pdfFileName = model.TraceabilityLabelCode + ".pdf";

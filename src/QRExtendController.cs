@@ -51,9 +51,7 @@ namespace GALREVAN.ProductTraceability.APIs.Controllers
             return await ExecuteFunction(async (actor, applicationId) => 
             {
                 var currentApplicationId = applicationId ?? actor.ApplicationId;
-                MemoryStream data = new MemoryStream();
-                var result = await _qRExtendService.ExportFileQRCodesExtend(currentApplicationId, model);
-                data = result;
+                var data = await _qRExtendService.ExportFileQRCodesExtend(currentApplicationId, model);
                 // Browsers on other origins can read Content-Disposition, and so the file name,
                 // only when it is exposed this way.
                 Response.Headers.Add("Access-Control-Expose-Headers", "Content-Disposition");

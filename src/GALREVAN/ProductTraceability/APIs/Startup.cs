@@ -46,8 +46,7 @@ namespace GALREVAN.ProductTraceability.APIs
                 // environment variables there.
                 configBuilder.AddUserSecrets<Startup>();
             }
-            var config = configBuilder.Build();
-            Configuration = config;
+            Configuration = configBuilder.Build();
             // Prints every key and value to the console, secrets included, so this stays limited
             // to Development.
             if (env.IsDevelopment() && Configuration is IConfigurationRoot root)
