@@ -51,7 +51,7 @@ namespace GALREVAN.ProductTraceability.APIs.Controllers
         {
             var result = await ExecuteFunction(async (user, applicationId) =>
             {
-                var res = await _approveRegistrationService.SendEmailDecine(model, user);
+                var res = await _approveRegistrationService.SendEmailDecline(model, user);
 
                 return res;
             });

@@ -52,13 +52,12 @@ namespace GALREVAN.ProductTraceability.APIs.Controllers
                Guid applicationId,
                NodeQueryModel queryString)
         {
-            var response = await ExecuteFunction(async (user, _) =>
+            var response = await ExecuteFunction(async (user, appId) =>
             {
                 var fileName = "Template_node_Csv";
-                // The lambda's second parameter is named "_" but holds the application id, and it
-                // shadows the applicationId action parameter, so the query-bound value never
-                // reaches the export.
-                var memoryStream = await _craftVillageImportExportService.ExportExcelList(_ ?? user.ApplicationId, queryString);
+                // The lambda's appId comes from ExecuteFunction, so the query-bound applicationId
+                // of this action never reaches the export.
+                var memoryStream = await _craftVillageImportExportService.ExportExcelList(appId ?? user.ApplicationId, queryString);
                 Response.ContentType = "text/csv";
                 // Browsers hide Content-Disposition from cross-origin scripts unless it is
                 // exposed, and the client needs it to read the download file name.

@@ -116,8 +116,8 @@ namespace GALREVAN.ProductTraceability.APIs.Controllers
             return await ExecuteFunction(async (user, applicationId) =>
             {
                 var currentApplicationId = applicationId ?? user.ApplicationId;
-                var isExist = await _packagingLotService.GetAsync(currentApplicationId, id);
-                if (isExist is null)
+                var entity = await _packagingLotService.GetAsync(currentApplicationId, id);
+                if (entity is null)
                 {
                     throw new ArgumentException("NotFound");
                 }
@@ -139,8 +139,8 @@ namespace GALREVAN.ProductTraceability.APIs.Controllers
             return await ExecuteFunction(async (user, applicationId) =>
             {
                 var currentApplicationId = applicationId ?? user.ApplicationId;
-                var isExist = await _packagingLotService.GetAsync(currentApplicationId, id);
-                if (isExist is null)
+                var entity = await _packagingLotService.GetAsync(currentApplicationId, id);
+                if (entity is null)
                 {
                     throw new ArgumentException("NotFound");
                 }

@@ -19,7 +19,7 @@ namespace GALREVAN.ProductTraceability.APIs.Controllers
     {
         private readonly IQRExtendService _qRExtendService;
 
-        public QRExtendController(IHttpRequestHelper httpRequestHelper, IQRExtendService qRExtendService, ILogger<DeliveryOrderController> logger) : base(httpRequestHelper, logger)
+        public QRExtendController(IHttpRequestHelper httpRequestHelper, IQRExtendService qRExtendService, ILogger<QRExtendController> logger) : base(httpRequestHelper, logger)
         {
             _qRExtendService  = qRExtendService;
         }

@@ -28,7 +28,7 @@ using GALREVAN.TraceabilityBaseService.BaseCategories.Apis.SignalRHubs;
 
 namespace GALREVAN.ProductTraceability.APIs
 {
-    using FrameworkBusiness = GALREVAN.BaseContact.Business;
+    using BaseContactBusiness = GALREVAN.BaseContact.Business;
 
     public class Startup
     {
@@ -82,7 +82,7 @@ namespace GALREVAN.ProductTraceability.APIs
             services.RegisterBaseContactComponents(Configuration);
             services.RegisterBaseServiceComponents(Configuration);
             services.AddTransient<IBroadcaster<GALREVAN.BaseService.Entities.BaseCategoryEntity>, BaseCategoryBroadcaster>();
-            services.AddTransient<IBroadcaster<GALREVAN.BaseService.Entities.ResPartnerEntity>, FrameworkBusiness.ResPartners.SignalRHubs.ResPartnerBroadcaster>();
+            services.AddTransient<IBroadcaster<GALREVAN.BaseService.Entities.ResPartnerEntity>, BaseContactBusiness.ResPartners.SignalRHubs.ResPartnerBroadcaster>();
             services.RegisterFileManagementComponents(Configuration);
             services.AddScoped<GALREVAN.FileManagementService.BaseApis.IUserConnectionManager, GALREVAN.FileManagementService.BaseApis.UserConnectionManager>();
             services.AddScoped<GALREVAN.FileManagementService.BaseApis.INodeChangedBoastcaster, GALREVAN.FileManagementService.BaseApis.NodeChangedBoastcaster>();

@@ -10,7 +10,7 @@ namespace GALREVAN.ProductTraceability.Business.ApproveRegistration
     {
         Task<ApproveRegistrationResponsive> ApproveAsync(ApproveRegistrationRequestModel model, RequestUser user);
 
-        Task<ApproveRegistrationResponsive> SendEmailDecine(ApproveRegistrationRequestModel model, RequestUser user);
+        Task<ApproveRegistrationResponsive> SendEmailDecline(ApproveRegistrationRequestModel model, RequestUser user);
     }
 
     /// <summary>
@@ -47,7 +47,7 @@ namespace GALREVAN.ProductTraceability.Business.ApproveRegistration
                 "your registration as a member of the cooperative has been approved.");
         }
 
-        public Task<ApproveRegistrationResponsive> SendEmailDecine(ApproveRegistrationRequestModel model, RequestUser user)
+        public Task<ApproveRegistrationResponsive> SendEmailDecline(ApproveRegistrationRequestModel model, RequestUser user)
         {
             return SetStatusAsync(model.ResPartnerId, "Declined", "Your registration is declined",
                 $"your registration as a member of the cooperative has been declined.\n\nReason: {model.Reason}");
